@@ -49,7 +49,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				// The clock sync runs on a pool thread so a slow or unreachable time server never
 				// delays the window. Any exception is swallowed, which leaves the clock unchanged.
 				try {
-					IPEndPoint iep = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 123);
+					IPEndPoint iep = new IPEndPoint(IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["TimeServer"]), 123);
 					// The system clock is set in UTC. Passing local time would shift the clock by
 					// the zone offset.
 					DateTime now = NtpClient.GetNetworkTime(iep).ToUniversalTime();
