@@ -39,7 +39,7 @@ namespace DORRALIO.NetworkCenter.Activator.Tests {
 		}
 
 		private static void Call(object target, string name, params object[] args) {
-			target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(target, args);
+			target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
 		}
 
 		private static void Click(MainForm form, string button) {
@@ -52,18 +52,21 @@ namespace DORRALIO.NetworkCenter.Activator.Tests {
 		private void Answer(params Action<Form>[] steps) {
 			Queue<Action<Form>> queue = new Queue<Action<Form>>(steps);
 			Form last = null;
-			this.timer = new Timer();
-			this.timer.Interval = 100;
-			this.timer.Tick += delegate {
+			Timer timer = this.timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate {
 				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-				if(top == null || top == last || queue.Count == 0) {
+				if(top == null || top == last) {
 					return;
 				}
 				last = top;
 				this.captions.Add(top.Text);
+				if(queue.Count == 1) {
+					timer.Stop();
+				}
 				queue.Dequeue()(top);
 			};
-			this.timer.Start();
+			timer.Start();
 		}
 
 		private static Action<Form> Reply(DialogResult result) {
