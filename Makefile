@@ -3,13 +3,14 @@
 export PATH := $(CURDIR)/stubs:$(PATH)
 XVFB = $(if $(DISPLAY),,xvfb-run -a)
 # Starts chronyd on 127.0.0.1:123 for the recipe, unless one runs already, and stops it when the recipe ends.
-TIMESERVER = chronyd -x -u root -f $(CURDIR)/stubs/chrony.conf 2>/dev/null && trap 'kill $$(cat /tmp/activator-chronyd.pid)' EXIT;
+TIMESERVER = chronyd -x -u root -f $(CURDIR)/stubs/chrony.conf 2>/dev/null && trap 'kill $$(cat /tmp/activator-chronyd.pid)' EXIT && trap 'exit 1' INT TERM;
 
 build:
-	xbuild /nologo /verbosity:quiet tests/Activator.Tests.csproj
+	xbuild /nologo /verbosity:quiet Activator.csproj
 	gcc -shared -fPIC -o stubs/libkernel32.so stubs/kernel32.c
 
 test: build
+	xbuild /nologo /verbosity:quiet tests/Activator.Tests.csproj
 	$(TIMESERVER) $(XVFB) nunit-console -nologo tests/bin/Debug/Activator.Tests.dll
 
 start: build
