@@ -30,6 +30,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			proc.StartInfo.Arguments = "/ipk \"" + this.Key.Text.Replace("\"", string.Empty) + "\"";
 			proc.Start();
 			proc.WaitForExit();
+			proc.Dispose();
 			this.Close();
 		}
 

@@ -7,6 +7,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 	using System.ComponentModel;
 	using System.Windows.Forms;
 	using System.Threading;
+	using System.Threading.Tasks;
 
 	/// <summary>
 	/// Main window. Each action runs a system or Office script as a child process while the form is
@@ -125,6 +126,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 					proc.StartInfo.Arguments = "/ato";
 					proc.Start();
 					proc.WaitForExit();
+					proc.Dispose();
 				}
 				this.Show();
 				break;
@@ -148,6 +150,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.Arguments = "/dlv";
 				proc.Start();
 				proc.WaitForExit();
+				proc.Dispose();
 			}
 			this.Show();
 		}
@@ -165,6 +168,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.Arguments = "/xpr";
 				proc.Start();
 				proc.WaitForExit();
+				proc.Dispose();
 			}
 			this.Show();
 		}
@@ -182,6 +186,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.Arguments = "/upk";
 				proc.Start();
 				proc.WaitForExit();
+				proc.Dispose();
 			}
 			this.Show();
 		}
@@ -199,6 +204,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.Arguments = "/cpky";
 				proc.Start();
 				proc.WaitForExit();
+				proc.Dispose();
 			}
 			this.Show();
 		}
@@ -216,6 +222,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.Arguments = "/dti";
 				proc.Start();
 				proc.WaitForExit();
+				proc.Dispose();
 			}
 			this.Show();
 		}
@@ -233,6 +240,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.Arguments = "/rearm";
 				proc.Start();
 				proc.WaitForExit();
+				proc.Dispose();
 			}
 			this.Show();
 		}
@@ -271,18 +279,24 @@ namespace DORRALIO.NetworkCenter.Activator {
 				// server.
 				proc.StartInfo.Arguments = string.Format("\"{0}\" /sethst:203.0.113.20", this.OpenFileDialog.SafeFileName);
 				proc.Start();
-				proc.WaitForExit();
+				// Both streams are read to their end before the wait, the error stream alongside, so
+				// a script that fills a pipe is never left blocked and its errors are shown too.
+				Task<string> error = proc.StandardError.ReadToEndAsync();
 				// The same Process object is restarted with new arguments, and each step's output
 				// is appended to the message box.
-				this.Message.Text += proc.StandardOutput.ReadToEnd();
+				this.Message.Text += proc.StandardOutput.ReadToEnd() + error.Result;
+				proc.WaitForExit();
 				proc.StartInfo.Arguments = string.Format("\"{0}\" /setprt:1688", this.OpenFileDialog.SafeFileName);
 				proc.Start();
+				error = proc.StandardError.ReadToEndAsync();
+				this.Message.Text += proc.StandardOutput.ReadToEnd() + error.Result;
 				proc.WaitForExit();
-				this.Message.Text += proc.StandardOutput.ReadToEnd();
 				proc.StartInfo.Arguments = string.Format("\"{0}\" /act", this.OpenFileDialog.SafeFileName);
 				proc.Start();
+				error = proc.StandardError.ReadToEndAsync();
+				this.Message.Text += proc.StandardOutput.ReadToEnd() + error.Result;
 				proc.WaitForExit();
-				this.Message.Text += proc.StandardOutput.ReadToEnd();
+				proc.Dispose();
 				// Scrolls to the end so the latest output is visible.
 				this.Message.SelectionStart = this.Message.Text.Length;
 				this.Message.ScrollToCaret();

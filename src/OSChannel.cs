@@ -36,6 +36,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			proc.Start();
 			string output = proc.StandardOutput.ReadToEnd();
 			proc.WaitForExit();
+			proc.Dispose();
 			Match match = Regex.Match(output, @"^Description:.*, (\w+) channel\r?$", RegexOptions.Multiline);
 			OSChannel channel;
 			if(match.Success && Enum.TryParse(match.Groups[1].Value, out channel) && Enum.IsDefined(typeof(OSChannel), channel)) {

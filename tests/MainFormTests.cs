@@ -180,7 +180,7 @@ namespace DORRALIO.NetworkCenter.Activator.Tests {
 			Assert.AreEqual(OSChannel.VOLUME_MAK, Environment.OSVersion.GetOSChannel());
 		}
 
-		[Test]
+		[Test, Timeout(30000)]
 		public void ActivateOfficeShowsTheOutputOfAllThreeSteps() {
 			using(MainForm form = new MainForm()) {
 				OpenFileDialog dialog = Field<OpenFileDialog>(form, "OpenFileDialog");
@@ -192,6 +192,13 @@ namespace DORRALIO.NetworkCenter.Activator.Tests {
 				StringAssert.Contains("KMS port 1688.", text);
 				StringAssert.Contains("activation through KMS host 203.0.113.20:1688 failed", text);
 				Assert.AreEqual(new[] { "OSPP.VBS /sethst:203.0.113.20", "OSPP.VBS /setprt:1688", "OSPP.VBS /act" }, this.Calls());
+
+				// More output, on either stream, than a pipe holds must not stop the script.
+				dialog.FileName = Path.Combine(this.state, "OSPP.VBS");
+				File.WriteAllText(dialog.FileName, "[ $1 = /act ] || exit; seq 13000; seq 13000 >&2");
+				this.Answer(Reply(DialogResult.Yes));
+				Click(form, "Button10");
+				StringAssert.EndsWith("\n12999\n13000\n", Field<TextBox>(form, "Message").Text);
 			}
 		}
 
