@@ -274,7 +274,6 @@ namespace DORRALIO.NetworkCenter.Activator {
 				proc.StartInfo.RedirectStandardOutput = true;
 				proc.StartInfo.RedirectStandardError = true;
 				proc.StartInfo.CreateNoWindow = true;
-				proc.StartInfo.UseShellExecute = false;
 				// Order matters: the host and port are set first so that /act contacts that
 				// server.
 				proc.StartInfo.Arguments = string.Format("\"{0}\" /sethst:203.0.113.20", this.OpenFileDialog.SafeFileName);
