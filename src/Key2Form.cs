@@ -24,7 +24,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 		/// </summary>
 		private void OK_Click(object sender, EventArgs e) {
 			this.Hide();
-			Process proc = new System.Diagnostics.Process();
+			Process proc = new Process();
 			proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 			proc.StartInfo.FileName = "slmgr.vbs";
 			proc.StartInfo.Arguments = "/atp \"" + this.Key.Text.Replace("\"", string.Empty) + "\"";

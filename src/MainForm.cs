@@ -5,6 +5,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 	using System.Drawing;
 	using System.Diagnostics;
 	using System.ComponentModel;
+	using System.Configuration;
 	using System.Windows.Forms;
 	using System.Threading;
 	using System.Threading.Tasks;
@@ -50,7 +51,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				// The clock sync runs on a pool thread so a slow or unreachable time server never
 				// delays the window. Any exception is swallowed, which leaves the clock unchanged.
 				try {
-					IPEndPoint iep = new IPEndPoint(IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["TimeServer"]), 123);
+					IPEndPoint iep = new IPEndPoint(IPAddress.Parse(ConfigurationManager.AppSettings["TimeServer"]), 123);
 					// The system clock is set in UTC. Passing local time would shift the clock by
 					// the zone offset.
 					DateTime now = NtpClient.GetNetworkTime(iep).ToUniversalTime();
@@ -68,7 +69,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 				// Setting the KMS host is started but not awaited, so the form opens at once. 1688
 				// is the standard KMS port.
 				ThreadPool.QueueUserWorkItem(delegate(object e) {
-					Process proc = new System.Diagnostics.Process();
+					Process proc = new Process();
 					proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 					proc.StartInfo.FileName = "slmgr.vbs";
 					// //b runs the script in batch mode, so it shows no message boxes.
@@ -120,7 +121,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			case OSChannel.VOLUME_KMSCLIENT:
 				DialogResult dr = MessageBox.Show("使用目前的序號啟用作業系統嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 				if(dr == DialogResult.Yes) {
-					Process proc = new System.Diagnostics.Process();
+					Process proc = new Process();
 					proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 					proc.StartInfo.FileName = "slmgr.vbs";
 					proc.StartInfo.Arguments = "/ato";
@@ -144,7 +145,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			this.Hide();
 			DialogResult dr = MessageBox.Show("顯示詳細授權訊息嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 				proc.StartInfo.FileName = "slmgr.vbs";
 				proc.StartInfo.Arguments = "/dlv";
@@ -162,7 +163,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			this.Hide();
 			DialogResult dr = MessageBox.Show("顯示授權截止時間嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 				proc.StartInfo.FileName = "slmgr.vbs";
 				proc.StartInfo.Arguments = "/xpr";
@@ -180,7 +181,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			this.Hide();
 			DialogResult dr = MessageBox.Show("卸除目前的金鑰序號嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 				proc.StartInfo.FileName = "slmgr.vbs";
 				proc.StartInfo.Arguments = "/upk";
@@ -198,7 +199,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			this.Hide();
 			DialogResult dr = MessageBox.Show("刪除機碼中金鑰序號以防盜取嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 				proc.StartInfo.FileName = "slmgr.vbs";
 				proc.StartInfo.Arguments = "/cpky";
@@ -216,7 +217,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			this.Hide();
 			DialogResult dr = MessageBox.Show("取得安裝序號用來電話啟用嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 				proc.StartInfo.FileName = "slmgr.vbs";
 				proc.StartInfo.Arguments = "/dti";
@@ -234,7 +235,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 			this.Hide();
 			DialogResult dr = MessageBox.Show("重置授權訊息嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 				proc.StartInfo.FileName = "slmgr.vbs";
 				proc.StartInfo.Arguments = "/rearm";
@@ -264,7 +265,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 
 			DialogResult dr = MessageBox.Show("使用目前的序號啟用辦公軟體嗎？可能需要較長回應時間。", "警告訊息", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 			if(dr == DialogResult.Yes) {
-				Process proc = new System.Diagnostics.Process();
+				Process proc = new Process();
 				// Only the bare file name is passed to cscript, so the script's folder must be the
 				// working directory.
 				proc.StartInfo.WorkingDirectory = Path.GetDirectoryName(this.OpenFileDialog.FileName);
@@ -308,7 +309,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 		/// <summary>
 		/// Minimizing hides the window to the tray. Double-clicking the notify icon restores it.
 		/// </summary>
-		private void MainForm_SizeChanged(object sender, System.EventArgs e) {
+		private void MainForm_SizeChanged(object sender, EventArgs e) {
 			if(this.WindowState == FormWindowState.Minimized) {
 				this.Hide();
 			}

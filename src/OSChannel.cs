@@ -26,7 +26,7 @@ namespace DORRALIO.NetworkCenter.Activator {
 		/// which ends with "..., CHANNEL channel".
 		/// </summary>
 		public static OSChannel GetOSChannel(this OperatingSystem os) {
-			Process proc = new System.Diagnostics.Process();
+			Process proc = new Process();
 			proc.StartInfo.WorkingDirectory = Environment.SystemDirectory;
 			proc.StartInfo.FileName = "cscript";
 			proc.StartInfo.Arguments = "//nologo slmgr.vbs /dli";
