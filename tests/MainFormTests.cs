@@ -131,7 +131,7 @@ namespace DORRALIO.NetworkCenter.Activator.Tests {
 		[Test]
 		public void ChangeKeyRunsIpkWithTheTypedKeyAndCancelRunsNothing() {
 			using(MainForm form = new MainForm()) {
-				this.Answer(form2 => Field<Button>(form2, "Cancel").PerformClick());
+				this.Answer(keyForm => Field<Button>(keyForm, "Cancel").PerformClick());
 				Click(form, "Button2");
 				Assert.IsEmpty(this.Calls());
 				this.Answer(Type("ABCDE-12345-\"FGHIJ-67890-KLMNO"));
